@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using CommonScripts.Utility;
+using CommonScripts.Common.Delegate;
 
 namespace CommonScripts.Common
 {
@@ -141,7 +142,7 @@ namespace CommonScripts.Common
                     // T must be a component on the template root, otherwise null is passed for a
                     // reference T. The index is a boxed int, so IDX must be int or object. For
                     // example, IDX = long throws InvalidCastException.
-                    callBack((T) temp.GetComponent(typeof(T)), callBackArg, (IDX)(object)i);
+                    callBack((T)(object) temp.GetComponent(typeof(T)), callBackArg, (IDX)(object)i);
                 }
 
                 yield return null;

@@ -160,7 +160,7 @@ namespace CommonScripts.Common
             // A field-like event keeps its delegate in a private field of the same name, which
             // GetObjectEventList reads. Events with custom add and remove accessors have no such
             // field and are left untouched.
-            Delegate[] delegates = GetObjectEventList(objectHasEvents, eventName);
+            System.Delegate[] delegates = GetObjectEventList(objectHasEvents, eventName);
             if (delegates == null)
                 return;
             // The invocation list is a snapshot, so removing handlers inside this loop is fine.
@@ -177,7 +177,7 @@ namespace CommonScripts.Common
         /// <param name="p_Object"></param>  
         /// <param name="p_EventName"></param>  
         /// <returns></returns>  
-        static Delegate[] GetObjectEventList(object p_Object, string p_EventName)
+        static System.Delegate[] GetObjectEventList(object p_Object, string p_EventName)
         {
             // Fields are looked up on the runtime type only. A private backing field declared in a
             // base class is not found from a subclass instance.
@@ -185,9 +185,9 @@ namespace CommonScripts.Common
             if (_Field == null)
                 return null;
             object _FieldValue = _Field.GetValue(p_Object);
-            if (_FieldValue != null && _FieldValue is Delegate)
+            if (_FieldValue != null && _FieldValue is System.Delegate)
             {
-                Delegate _Delegate = (Delegate)_FieldValue;
+                System.Delegate _Delegate = (System.Delegate)_FieldValue;
                 // Splits the multicast delegate into single subscribers so each can be removed on
                 // its own.
                 return _Delegate.GetInvocationList();

@@ -280,7 +280,7 @@ namespace CommonScripts.Common
             }
             _methodCache.Add(comp, new List<FastMethodInvoker>());
 
-            foreach (var temp in comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+            foreach (var temp in comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 //获取该方法中所包含的Attribute
                 var attrs = temp.GetCustomAttributes(typeof(DelegateRegAttribute), false) as DelegateRegAttribute[];

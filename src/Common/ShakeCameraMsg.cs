@@ -3,6 +3,7 @@ using UnityEngine;
 namespace CommonScripts.Common
 {
     //镜头抖动消息--------------------------------------------------------
+    [MsgEnum]
     public enum ShakeCameraMsg
     {
         /// <summary>

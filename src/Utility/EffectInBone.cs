@@ -115,6 +115,7 @@ namespace CommonScripts.Utility{
 		}
 
 		public void PlayEffectId(int id) {
+			PlayEffectIds(new int[]{id});
 		}
 
 		public void PlayEffectsId(string ids) {
@@ -144,6 +145,18 @@ namespace CommonScripts.Utility{
 		}
 
 		void ShowEffect(int id) {
+			Transform trans = Effects[id].Trans;
+
+			if (trans == null) {
+				trans = GetBoneTransWithName(Effects[id].TransName);
+				Effects[id].Trans = trans;
+			}
+
+			if (Effects[id].Obj == null) {
+				return;
+			}
+
+			PPlayEffect(id, Effects[id].Obj, trans);
 		}
 
 		public void StopEffect() {

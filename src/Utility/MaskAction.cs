@@ -15,6 +15,7 @@ namespace CommonScripts.Utility
             MethodCache.BindMethods(this,Mark);
         }
 
+        [MsgEnum]
         public enum MaskMsg
         {
             OnMaskMsg = 0, LobbyPanel

@@ -34,6 +34,7 @@ namespace CommonScripts.Utility
         }
         public void SendMsg()
         {
+            NotifyCenter.SendNotifyEvent(MsgEnum, null);
         }
         public void InitEnumValue()
         {

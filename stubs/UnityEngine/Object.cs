@@ -1,0 +1,193 @@
+// Stand-in for UnityEngine (the engine is not rebuilt here): Object, the base of every engine
+// object: name, the "destroyed equals null" test, Destroy, Instantiate, DontDestroyOnLoad, find.
+using System;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        private static int _nextInstanceId;
+
+        private readonly int _instanceId = System.Threading.Interlocked.Increment(ref _nextInstanceId);
+        private string _name = "";
+
+        /// <summary> Set once the object is really destroyed; it then compares equal to null. </summary>
+        internal bool IsDestroyed { get; set; }
+
+        /// <summary> Being destroyed: its OnDisable/OnDestroy are running; nothing may wake it again. </summary>
+        internal bool Dying { get; set; }
+
+        public string name
+        {
+            get { return NameCore; }
+            set { NameCore = value; }
+        }
+
+        internal virtual string NameCore
+        {
+            get { return _name; }
+            set { _name = value ?? ""; }
+        }
+
+        public int GetInstanceID()
+        {
+            return _instanceId;
+        }
+
+        public static implicit operator bool(Object exists)
+        {
+            return !IsNullOrDestroyed(exists);
+        }
+
+        public static bool operator ==(Object x, Object y)
+        {
+            bool xNull = IsNullOrDestroyed(x);
+            bool yNull = IsNullOrDestroyed(y);
+            if (xNull || yNull)
+            {
+                return xNull && yNull;
+            }
+            return ReferenceEquals(x, y);
+        }
+
+        public static bool operator !=(Object x, Object y)
+        {
+            return !(x == y);
+        }
+
+        public override bool Equals(object other)
+        {
+            if (other != null && !(other is Object))
+            {
+                return false;
+            }
+            return this == (Object)other;
+        }
+
+        public override int GetHashCode()
+        {
+            return _instanceId;
+        }
+
+        public override string ToString()
+        {
+            return name + " (" + GetType().FullName + ")";
+        }
+
+        private static bool IsNullOrDestroyed(Object o)
+        {
+            return ReferenceEquals(o, null) || o.IsDestroyed;
+        }
+
+        /// <summary> Copy used by Instantiate for objects that are neither GameObjects nor components. </summary>
+        internal virtual Object CloneCore()
+        {
+            return (Object)MemberwiseClone();
+        }
+
+        // ---- destroy --------------------------------------------------------------------
+
+        /// <summary> Destroys at the end of the current frame, or after t seconds of game time. </summary>
+        public static void Destroy(Object obj, float t = 0f)
+        {
+            if (IsNullOrDestroyed(obj))
+            {
+                return;
+            }
+            Scene.ScheduleDestroy(obj, t);
+        }
+
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
+        {
+            if (IsNullOrDestroyed(obj))
+            {
+                return;
+            }
+            Scene.DestroyNow(obj);
+        }
+
+        /// <summary> Keeps the root of the object alive across EngineHost.UnloadScene. </summary>
+        public static void DontDestroyOnLoad(Object target)
+        {
+            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+            if (IsNullOrDestroyed(go))
+            {
+                return;
+            }
+            go.transform.root.gameObject.KeepOnLoad = true;
+        }
+
+        // ---- instantiate ----------------------------------------------------------------
+
+        public static Object Instantiate(Object original)
+        {
+            return Scene.Instantiate(original, null, null);
+        }
+
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+        {
+            return Scene.Instantiate(original, null, new Pose(position, rotation));
+        }
+
+        public static Object Instantiate(Object original, Transform parent)
+        {
+            return Scene.Instantiate(original, parent, null);
+        }
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)Instantiate((Object)original);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            return (T)Instantiate((Object)original, position, rotation);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            return (T)Instantiate((Object)original, parent);
+        }
+
+        // ---- find -----------------------------------------------------------------------
+
+        /// <summary> The first component of that type on an active GameObject, or null. </summary>
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return (T)FindObjectOfType(typeof(T));
+        }
+
+        public static Object FindObjectOfType(Type type)
+        {
+            foreach (GameObject go in Scene.LiveObjects())
+            {
+                if (type.IsInstanceOfType(go) && go.activeInHierarchy)
+                {
+                    return go;
+                }
+                if (go.activeInHierarchy)
+                {
+                    Component c = go.GetComponent(type);
+                    if (c != null)
+                    {
+                        return c;
+                    }
+                }
+            }
+            return null;
+        }
+
+        internal readonly struct Pose
+        {
+            public Pose(Vector3 position, Quaternion rotation)
+            {
+                Position = position;
+                Rotation = rotation;
+            }
+
+            public Vector3 Position { get; }
+
+            public Quaternion Rotation { get; }
+        }
+    }
+}
