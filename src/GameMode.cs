@@ -61,14 +61,6 @@ public class MsgResultData
 }
 
 [Serializable]
-public class RecordInfoTotal
-{
-    public int totalNums;
-    public int totalTime;
-    public int totalCalorie;
-}
-
-[Serializable]
 public class RecordInfoResultData
 {
     public int resultCode;
@@ -1148,7 +1140,7 @@ public class GameMode : MonoBehaviour
         SaveRecord(record);
     }
 
-    void UpdateCountCount(byte[] value)
+    internal void UpdateCountCount(byte[] value)
     {
         byte[] countBytes = new byte[4];
         // Decodes a 3-byte big-endian counter starting at value[2]: the bytes land in
@@ -1165,7 +1157,7 @@ public class GameMode : MonoBehaviour
         TargetPanel.UpdateDeviceCountCount(count);
     }
 
-    void UpdateTickCount(byte[] value)
+    internal void UpdateTickCount(byte[] value)
     {
         byte[] countBytes = new byte[4];
         // Same 3-byte big-endian layout as the count frame. The result is never negative because
@@ -1181,7 +1173,7 @@ public class GameMode : MonoBehaviour
         TargetPanel.UpdateDeviceTickCount(count);
     }
 
-    void EnterOrQuitTickCount(byte[] value)
+    internal void EnterOrQuitTickCount(byte[] value)
     {
         byte[] countBytes = new byte[4];
         // Byte 2 is a single enter/quit flag. Placing it in countBytes[3] and reversing moves it
@@ -1205,7 +1197,7 @@ public class GameMode : MonoBehaviour
         TargetPanel.EnterOrQuitTickCount(enterOrQuit, tick);
     }
 
-    void EnterOrQuitCountCount(byte[] value)
+    internal void EnterOrQuitCountCount(byte[] value)
     {
         byte[] countBytes = new byte[4];
         Array.Copy(value, 2, countBytes, 3, 1);
@@ -1224,7 +1216,7 @@ public class GameMode : MonoBehaviour
         TargetPanel.EnterOrQuitCountCount(enterOrQuit, tick);
     }
 
-    void Update7DayCount(List<byte[]> values)
+    internal void Update7DayCount(List<byte[]> values)
     {
         int total = 0;
         foreach (byte[] bs in values)
@@ -1248,7 +1240,7 @@ public class GameMode : MonoBehaviour
         }
     }
 
-    void UpdateBluetoothDeviceCount(byte[] value)
+    internal void UpdateBluetoothDeviceCount(byte[] value)
     {
         byte[] countBytes = new byte[4];
         Array.Copy(value, 2, countBytes, 1, 3);
@@ -1633,5 +1625,5 @@ public class GameMode : MonoBehaviour
         _btCommunicate.CountDownFreeGo(this, _bluetoothHelper, Devices[_deviceIndex], _writeCh);
     }
 
-    List<byte[]> _7DayByteRecords = new List<byte[]>();
+    internal List<byte[]> _7DayByteRecords = new List<byte[]>();
 }

@@ -24,11 +24,6 @@ public enum DeviceMode
 /// value.
 /// </summary>
 [System.Serializable]
-public struct MsgResultData {
-    public int resultCode;
-    public string resultMsg;
-}
-[System.Serializable]
 public struct HelpInfo {
     public string help;
 }
@@ -43,36 +38,16 @@ public struct HelpInfoResultData {
     public HelpInfo resultContent;
 }
 [System.Serializable]
-public struct UploadFileResultData {
-    public int resultCode;
-    public string resultMsg;
-    public UrlInfo resultContent;
-}
-[System.Serializable]
 public struct UrlInfo {
     public string url;
 }
 
-[System.Serializable]
-public struct RegisterOrLoginResultData
-{
-    public int resultCode;
-    public string resultMsg;
-    public LoginToken resultContent;
-}
 [System.Serializable]
 public struct LoginToken
 {
     public string loginToken;
 }
 
-[System.Serializable]
-public struct GetUserInfoResultData
-{
-    public int resultCode;
-    public string resultMsg;
-    public UserInfo resultContent;
-}
 [System.Serializable]
 public struct UserInfo
 {
@@ -100,15 +75,6 @@ public struct VersionInfo
     public string version;
 }
 
-
-[System.Serializable]
-public struct RankInfoResultData
-{
-    public int resultCode;
-    public string resultMsg;
-    public RankContentInfo resultContent;
-}
-
 [System.Serializable]
 public struct RankContentInfo
 {
@@ -128,13 +94,6 @@ public struct RankInfo
     public int calorie;
 }
 
-[System.Serializable]
-public struct RecordInfoResultData
-{
-    public int resultCode;
-    public string resultMsg;
-    public RecordInfoTotal resultContent;
-}
 [System.Serializable]
 public struct RecordInfoTotal
 {
