@@ -1327,6 +1327,11 @@ public class GameMode : MonoBehaviour
 
     void CompelEndFreeCounting()
     {
+        // Only a session in progress is saved; one ended by the idle timer is already saved.
+        if (!_isCounting)
+        {
+            return;
+        }
         CancelInvoke("EndFreeCounting");
         _isCounting = false;
         // A session that saw only one count value saves nothing.
