@@ -168,7 +168,7 @@ namespace Tests
             _gameMode.SaveRecord(5, 30, 50);
             Settle();
             ShowShareTotals("150");
-            Assert.Equal("amy", _scene.Share.TextNick.text);
+            Assert.True(EngineHost.RunUntil(() => _scene.Share.TextNick.text == "amy"));
             Assert.Equal("90", _scene.Share.TextTime.text);
             Assert.Equal("15", _scene.Share.TextCalorie.text);
         }
