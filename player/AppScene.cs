@@ -32,6 +32,14 @@ public class AppScene
         Transform prefabs = Object("Prefabs", Root.transform, false).transform;
 
         GameMode.LanguagePanel = Object("LanguagePanel", Root.transform, false);
+        foreach (string language in new[] { "English", "Chinese" })
+        {
+            Add<Button>(GameMode.LanguagePanel.transform, language).onClick.AddListener(() =>
+            {
+                GameMode.LanguagePanel.SetActive(false);
+                GameMode.SetLanguage(language);
+            });
+        }
 
         GameMode.RegisterPanel = Object("RegisterPanel", Root.transform, false);
         GameMode.RegisterUserNameInputField = Add<InputField>(GameMode.RegisterPanel.transform, "RegisterUserNameInputField");
@@ -40,6 +48,8 @@ public class AppScene
         GameMode.LoginPanel = Object("LoginPanel", Root.transform, false);
         GameMode.LoginUserNameInputField = Add<InputField>(GameMode.LoginPanel.transform, "LoginUserNameInputField");
         GameMode.LoginVerificationCodeInputField = Add<InputField>(GameMode.LoginPanel.transform, "LoginVerificationCodeInputField");
+        GameObject registerPanel = GameMode.RegisterPanel;
+        Add<Button>(GameMode.LoginPanel.transform, "ToRegister").onClick.AddListener(() => registerPanel.SetActive(true));
 
         MainPanel = Add<UIInOutPanel>(Root.transform, "MainPanel");
         MainPanel.IsMainPanel = true;
