@@ -29,25 +29,21 @@ namespace UnityEngine
         public float time
         {
             get { return _time; }
-            set { _time = value; }
         }
 
         public float value
         {
             get { return _value; }
-            set { _value = value; }
         }
 
         public float inTangent
         {
             get { return _inTangent; }
-            set { _inTangent = value; }
         }
 
         public float outTangent
         {
             get { return _outTangent; }
-            set { _outTangent = value; }
         }
     }
 

@@ -17,12 +17,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary> The screen size; settable here since there is no real screen. </summary>
+    /// <summary> The screen size. </summary>
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
+        public static int width { get; } = 1080;
 
-        public static int height { get; set; } = 1920;
+        public static int height { get; } = 1920;
     }
 
     public static class Time
@@ -37,9 +37,6 @@ namespace UnityEngine
 
         public static float deltaTime { get; private set; }
 
-        /// <summary> Multiplies the game time each frame advances; 1 by default. </summary>
-        public static float timeScale { get; set; } = 1f;
-
         public static int frameCount { get; private set; }
 
         /// <summary> The real clock since the process started. </summary>
@@ -52,7 +49,7 @@ namespace UnityEngine
 
         internal static void Advance(float step)
         {
-            deltaTime = step * timeScale;
+            deltaTime = step;
             TimeExact += deltaTime;
             frameCount++;
         }

@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine (the engine is not rebuilt here): Component (a part of a GameObject)
 // and Behaviour (a component that can be enabled and disabled).
-using System;
-
 namespace UnityEngine
 {
     public class Component : Object
@@ -16,12 +14,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return _gameObject?.transform; }
-        }
-
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
         }
 
         internal override string NameCore
@@ -46,24 +38,14 @@ namespace UnityEngine
             return _gameObject.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
+        public T GetComponentInChildren<T>()
         {
-            return _gameObject.GetComponent(type);
+            return _gameObject.GetComponentInChildren<T>();
         }
 
-        public T[] GetComponents<T>()
+        public T[] GetComponentsInChildren<T>()
         {
-            return _gameObject.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return _gameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return _gameObject.GetComponentsInChildren<T>(includeInactive);
+            return _gameObject.GetComponentsInChildren<T>();
         }
 
         /// <summary> Copies the state of a built-in component that is not in serialized fields. </summary>

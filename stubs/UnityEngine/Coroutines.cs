@@ -6,12 +6,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
     /// <summary> Waits that many seconds of game time (Time.time). </summary>
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         public WaitForSeconds(float seconds)
         {
@@ -22,7 +18,7 @@ namespace UnityEngine
     }
 
     /// <summary> A running coroutine: a stack of IEnumerators (nested ones on top). </summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         private readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         private int _resumeFrame;

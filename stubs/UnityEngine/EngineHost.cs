@@ -17,8 +17,7 @@ namespace UnityEngine
     {
         private static readonly string[] _systemPrefixes =
         {
-            "System", "Microsoft", "mscorlib", "netstandard", "Newtonsoft", "SkiaSharp",
-            "xunit", "nunit", "NUnit", "testhost", "NuGet", "Castle", "Moq", "FluentAssertions",
+            "System", "Microsoft", "netstandard", "Newtonsoft", "SkiaSharp", "xunit", "testhost",
         };
 
         private static readonly ConcurrentQueue<Action> _posted = new ConcurrentQueue<Action>();
@@ -28,7 +27,7 @@ namespace UnityEngine
         private static string _dataPath = Path.Combine(Path.GetTempPath(), "unity-standin", "data");
 
         /// <summary> The game time one frame advances (seconds). </summary>
-        public static float FrameStep { get; set; } = 0.02f;
+        public static float FrameStep { get; } = 0.02f;
 
         /// <summary> The JSON file that keeps PlayerPrefs; read again whenever this changes. </summary>
         public static string PlayerPrefsPath { get; set; } =
@@ -61,7 +60,7 @@ namespace UnityEngine
             }
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             LoadReferencedAssemblies();
-            var methods = new List<KeyValuePair<MethodInfo, RuntimeInitializeLoadType>>();
+            var methods = new List<MethodInfo>();
             foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(IsUserAssembly))
             {
                 foreach (Type type in GetTypes(assembly))
@@ -76,16 +75,16 @@ namespace UnityEngine
                         var attribute = method.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
                         if (attribute != null && method.GetParameters().Length == 0)
                         {
-                            methods.Add(new KeyValuePair<MethodInfo, RuntimeInitializeLoadType>(method, attribute.loadType));
+                            methods.Add(method);
                         }
                     }
                 }
             }
-            foreach (KeyValuePair<MethodInfo, RuntimeInitializeLoadType> pair in methods.OrderBy(p => p.Value == RuntimeInitializeLoadType.BeforeSceneLoad ? 0 : 1))
+            foreach (MethodInfo method in methods)
             {
                 try
                 {
-                    pair.Key.Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
+                    method.Invoke(null, BindingFlags.DoNotWrapExceptions, null, null, null);
                 }
                 catch (Exception e)
                 {
@@ -132,10 +131,6 @@ namespace UnityEngine
         /// <summary> Runs frames until that much game time has passed. </summary>
         public static void RunFor(float seconds)
         {
-            if (FrameStep * Time.timeScale <= 0f)
-            {
-                throw new InvalidOperationException("RunFor needs FrameStep and Time.timeScale above 0.");
-            }
             double end = Time.TimeExact + seconds;
             while (Time.TimeExact < end - Scene.TimeEpsilon)
             {

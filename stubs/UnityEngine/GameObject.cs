@@ -11,10 +11,6 @@ namespace UnityEngine
         private readonly Transform _transform;
         private bool _activeSelf;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true)
         {
         }
@@ -41,13 +37,6 @@ namespace UnityEngine
         {
             get { return _transform; }
         }
-
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
-
-        public string tag { get; set; } = "Untagged";
 
         public bool activeSelf
         {
@@ -157,23 +146,23 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        /// <summary> Depth first, self included; only active objects unless includeInactive. </summary>
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        /// <summary> Depth first, self included; only active objects. </summary>
+        public T GetComponentInChildren<T>()
         {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
+            T[] all = GetComponentsInChildren<T>();
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        public T[] GetComponentsInChildren<T>()
         {
             var result = new List<T>();
-            CollectInChildren(this, includeInactive, result);
+            CollectInChildren(this, result);
             return result.ToArray();
         }
 
-        private static void CollectInChildren<T>(GameObject go, bool includeInactive, List<T> result)
+        private static void CollectInChildren<T>(GameObject go, List<T> result)
         {
-            if (!includeInactive && !go.activeInHierarchy)
+            if (!go.activeInHierarchy)
             {
                 return;
             }
@@ -186,7 +175,7 @@ namespace UnityEngine
             }
             for (int i = 0; i < go._transform.childCount; i++)
             {
-                CollectInChildren(go._transform.GetChild(i).gameObject, includeInactive, result);
+                CollectInChildren(go._transform.GetChild(i).gameObject, result);
             }
         }
     }

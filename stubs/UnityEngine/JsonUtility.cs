@@ -31,15 +31,6 @@ namespace UnityEngine
             }
         }
 
-        public static string ToJson(object obj, bool prettyPrint = false)
-        {
-            if (obj == null)
-            {
-                return "";
-            }
-            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, _settings);
-        }
-
         private sealed class FieldContractResolver : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)

@@ -64,7 +64,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct Rect : IEquatable<Rect>
+    public struct Rect
     {
         private float _x;
         private float _y;
@@ -82,47 +82,25 @@ namespace UnityEngine
         public float x
         {
             get { return _x; }
-            set { _x = value; }
         }
 
         public float y
         {
             get { return _y; }
-            set { _y = value; }
         }
 
         public float width
         {
             get { return _width; }
-            set { _width = value; }
         }
 
         public float height
         {
             get { return _height; }
-            set { _height = value; }
         }
 
         public float xMin => _x;
 
         public float yMin => _y;
-
-        public float xMax => _x + _width;
-
-        public float yMax => _y + _height;
-
-        public static bool operator ==(Rect a, Rect b) => a.Equals(b);
-
-        public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
-
-        public bool Equals(Rect other) =>
-            _x.Equals(other._x) && _y.Equals(other._y) && _width.Equals(other._width) && _height.Equals(other._height);
-
-        public override bool Equals(object other) => other is Rect r && Equals(r);
-
-        public override int GetHashCode() => HashCode.Combine(_x, _y, _width, _height);
-
-        public override string ToString() =>
-            string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", _x, _y, _width, _height);
     }
 }

@@ -36,19 +36,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && routine.Owner == this)
-            {
-                routine.Stop();
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            Scene.StopCoroutines(this);
-        }
-
         // ---- invoke ---------------------------------------------------------------------
 
         /// <summary> Calls the named method (private too) after time seconds of game time. </summary>
@@ -66,11 +53,6 @@ namespace UnityEngine
                 return;
             }
             Scene.AddInvoke(this, methodName, method, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Scene.CancelInvokes(this, null);
         }
 
         public void CancelInvoke(string methodName)

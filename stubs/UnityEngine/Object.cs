@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine (the engine is not rebuilt here): Object, the base of every engine
-// object: name, the "destroyed equals null" test, Destroy, Instantiate, DontDestroyOnLoad, find.
-using System;
-
+// object: name, the "destroyed equals null" test, Destroy, Instantiate, DontDestroyOnLoad.
 namespace UnityEngine
 {
     public class Object
@@ -27,11 +25,6 @@ namespace UnityEngine
         {
             get { return _name; }
             set { _name = value ?? ""; }
-        }
-
-        public int GetInstanceID()
-        {
-            return _instanceId;
         }
 
         public static implicit operator bool(Object exists)
@@ -97,7 +90,7 @@ namespace UnityEngine
             Scene.ScheduleDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false)
+        public static void DestroyImmediate(Object obj)
         {
             if (IsNullOrDestroyed(obj))
             {
@@ -119,62 +112,14 @@ namespace UnityEngine
 
         // ---- instantiate ----------------------------------------------------------------
 
-        public static Object Instantiate(Object original)
-        {
-            return Scene.Instantiate(original, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Scene.Instantiate(original, null, new Pose(position, rotation));
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Scene.Instantiate(original, parent, null);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Instantiate((Object)original);
+            return (T)Scene.Instantiate(original, null);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            return (T)Instantiate((Object)original, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent);
-        }
-
-        // ---- find -----------------------------------------------------------------------
-
-        /// <summary> The first component of that type on an active GameObject, or null. </summary>
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (GameObject go in Scene.LiveObjects())
-            {
-                if (type.IsInstanceOfType(go) && go.activeInHierarchy)
-                {
-                    return go;
-                }
-                if (go.activeInHierarchy)
-                {
-                    Component c = go.GetComponent(type);
-                    if (c != null)
-                    {
-                        return c;
-                    }
-                }
-            }
-            return null;
+            return (T)Scene.Instantiate(original, new Pose(position, rotation));
         }
 
         internal readonly struct Pose

@@ -13,72 +13,14 @@ namespace UnityEngine
         private static Dictionary<string, object> _values = new Dictionary<string, object>();
         private static string _loadedPath;
 
-        public static string GetString(string key, string defaultValue = "")
+        public static string GetString(string key)
         {
-            return Get(key, defaultValue);
+            return Get(key, "");
         }
 
         public static void SetString(string key, string value)
         {
             Set(key, value ?? "");
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Get(key, defaultValue);
-        }
-
-        public static void SetInt(string key, int value)
-        {
-            Set(key, value);
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Get(key, defaultValue);
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, value);
-        }
-
-        public static bool HasKey(string key)
-        {
-            lock (_lock)
-            {
-                EnsureLoaded();
-                return _values.ContainsKey(key);
-            }
-        }
-
-        public static void DeleteKey(string key)
-        {
-            lock (_lock)
-            {
-                EnsureLoaded();
-                _values.Remove(key);
-                Write();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (_lock)
-            {
-                EnsureLoaded();
-                _values.Clear();
-                Write();
-            }
-        }
-
-        public static void Save()
-        {
-            lock (_lock)
-            {
-                EnsureLoaded();
-                Write();
-            }
         }
 
         /// <summary> A value stored with another type reads as the default, as in the engine. </summary>

@@ -13,7 +13,7 @@ namespace UnityEngine
         [SerializeField]
         private RenderTexture _targetTexture;
 
-        /// <summary> The first active, enabled camera tagged "MainCamera", else the first active, enabled one. </summary>
+        /// <summary> The first active, enabled camera. </summary>
         public static Camera main
         {
             get
@@ -26,10 +26,6 @@ namespace UnityEngine
                         if (!camera.isActiveAndEnabled)
                         {
                             continue;
-                        }
-                        if (go.tag == "MainCamera")
-                        {
-                            return camera;
                         }
                         first = first ?? camera;
                     }
@@ -72,14 +68,11 @@ namespace UnityEngine
         public Material material
         {
             get { return _material ?? (_material = new Material()); }
-            set { _material = value; }
         }
     }
 
     public class Material : Object
     {
-        private const string MainTexture = "_MainTex";
-
         private readonly Dictionary<string, Vector2> _offsets = new Dictionary<string, Vector2>();
         private readonly Dictionary<string, Vector2> _scales = new Dictionary<string, Vector2>();
 
@@ -87,36 +80,14 @@ namespace UnityEngine
         {
         }
 
-        public Vector2 mainTextureOffset
-        {
-            get { return GetTextureOffset(MainTexture); }
-            set { SetTextureOffset(MainTexture, value); }
-        }
-
-        public Vector2 mainTextureScale
-        {
-            get { return GetTextureScale(MainTexture); }
-            set { SetTextureScale(MainTexture, value); }
-        }
-
         public void SetTextureOffset(string name, Vector2 value)
         {
             _offsets[name] = value;
         }
 
-        public Vector2 GetTextureOffset(string name)
-        {
-            return _offsets.TryGetValue(name, out Vector2 value) ? value : Vector2.zero;
-        }
-
         public void SetTextureScale(string name, Vector2 value)
         {
             _scales[name] = value;
-        }
-
-        public Vector2 GetTextureScale(string name)
-        {
-            return _scales.TryGetValue(name, out Vector2 value) ? value : new Vector2(1f, 1f);
         }
     }
 
@@ -127,20 +98,15 @@ namespace UnityEngine
         }
     }
 
-    /// <summary> Play/Stop only record whether it is playing. </summary>
     public sealed class Animation : Behaviour
     {
-        public bool isPlaying { get; private set; }
-
         public bool Play()
         {
-            isPlaying = true;
             return true;
         }
 
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 }

@@ -424,7 +424,7 @@ namespace UnityEngine
 
         // ---- instantiate ----------------------------------------------------------------
 
-        internal static Object Instantiate(Object original, Transform parent, Object.Pose? pose)
+        internal static Object Instantiate(Object original, Object.Pose? pose)
         {
             if (original == null)
             {
@@ -448,15 +448,8 @@ namespace UnityEngine
                 }
             }
             clone.name = source.name + "(Clone)";
-            if (parent != null)
-            {
-                clone.transform.SetParent(parent, false);
-            }
-            else
-            {
-                clone.transform.localPosition = source.transform.position;
-                clone.transform.localRotation = source.transform.rotation;
-            }
+            clone.transform.localPosition = source.transform.position;
+            clone.transform.localRotation = source.transform.rotation;
             if (pose.HasValue)
             {
                 clone.transform.position = pose.Value.Position;
@@ -469,7 +462,6 @@ namespace UnityEngine
         private static GameObject CloneStructure(GameObject source, Dictionary<Object, Object> map, bool activeSelf)
         {
             var clone = new GameObject(source.name, activeSelf);
-            clone.tag = source.tag;
             map.Add(source, clone);
             map.Add(source.transform, clone.transform);
             foreach (Component c in source.Components)

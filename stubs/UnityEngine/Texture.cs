@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         RGB24 = 3,
         RGBA32 = 4,
-        ARGB32 = 5,
     }
 
     public class Texture : Object
@@ -55,20 +54,7 @@ namespace UnityEngine
             get { return _height; }
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            return _pixels[Mathf.Clamp(y, 0, _height - 1) * _width + Mathf.Clamp(x, 0, _width - 1)];
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < _width && y < _height)
-            {
-                _pixels[y * _width + x] = color;
-            }
-        }
-
-        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false)
+        public void Apply()
         {
         }
 
@@ -161,7 +147,7 @@ namespace UnityEngine
 
     public static class ImageConversion
     {
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable = false)
+        public static bool LoadImage(this Texture2D tex, byte[] data)
         {
             return tex.Decode(data);
         }
@@ -209,17 +195,14 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        private Sprite(Texture2D texture)
+        private Sprite()
         {
-            this.texture = texture;
         }
-
-        public Texture2D texture { get; }
 
         /// <summary> Rect and pivot are not kept: nothing is drawn here. </summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite(texture);
+            return new Sprite();
         }
     }
 }

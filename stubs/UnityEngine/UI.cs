@@ -6,19 +6,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
-    public abstract class Graphic : MonoBehaviour
-    {
-        [SerializeField]
-        private Color _color = Color.white;
-
-        public Color color
-        {
-            get { return _color; }
-            set { _color = value; }
-        }
-    }
-
-    public class Text : Graphic
+    public class Text : MonoBehaviour
     {
         [SerializeField]
         private string _text = "";
@@ -30,7 +18,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Image : Graphic
+    public class Image : MonoBehaviour
     {
         [SerializeField]
         private Sprite _sprite;
@@ -42,7 +30,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : Graphic
+    public class RawImage : MonoBehaviour
     {
         [SerializeField]
         private Texture _texture;
@@ -54,11 +42,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Selectable : MonoBehaviour
-    {
-    }
-
-    public class Button : Selectable
+    public class Button : MonoBehaviour
     {
         [SerializeField]
         private ButtonClickedEvent _onClick = new ButtonClickedEvent();
@@ -66,7 +50,6 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick
         {
             get { return _onClick; }
-            set { _onClick = value; }
         }
 
         [Serializable]
@@ -75,7 +58,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : MonoBehaviour
     {
         [SerializeField]
         private bool _isOn;
@@ -100,7 +83,6 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged
         {
             get { return _onValueChanged; }
-            set { _onValueChanged = value; }
         }
 
         [Serializable]
@@ -109,7 +91,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    public class InputField : MonoBehaviour
     {
         [SerializeField]
         private string _text = "";
@@ -121,7 +103,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : MonoBehaviour
     {
         [SerializeField]
         private Text _captionText;
@@ -129,8 +111,6 @@ namespace UnityEngine.UI
         private List<OptionData> _options = new List<OptionData>();
         [SerializeField]
         private int _value;
-        [SerializeField]
-        private DropdownEvent _onValueChanged = new DropdownEvent();
 
         /// <summary> The Text showing the chosen option; set it when building the dropdown. </summary>
         public Text captionText
@@ -146,14 +126,9 @@ namespace UnityEngine.UI
         public List<OptionData> options
         {
             get { return _options; }
-            set
-            {
-                _options = value ?? new List<OptionData>();
-                RefreshShownValue();
-            }
         }
 
-        /// <summary> Clamped to the options; a change refreshes captionText and raises onValueChanged. </summary>
+        /// <summary> Clamped to the options; a change refreshes captionText. </summary>
         public int value
         {
             get { return _value; }
@@ -165,14 +140,7 @@ namespace UnityEngine.UI
                 }
                 _value = Mathf.Clamp(value, 0, _options.Count - 1);
                 RefreshShownValue();
-                _onValueChanged.Invoke(_value);
             }
-        }
-
-        public DropdownEvent onValueChanged
-        {
-            get { return _onValueChanged; }
-            set { _onValueChanged = value; }
         }
 
         public void RefreshShownValue()
@@ -196,10 +164,6 @@ namespace UnityEngine.UI
             [SerializeField]
             private string _text;
 
-            public OptionData()
-            {
-            }
-
             public OptionData(string text)
             {
                 _text = text;
@@ -208,13 +172,7 @@ namespace UnityEngine.UI
             public string text
             {
                 get { return _text; }
-                set { _text = value; }
             }
-        }
-
-        [Serializable]
-        public class DropdownEvent : UnityEvent<int>
-        {
         }
     }
 
