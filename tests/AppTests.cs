@@ -27,9 +27,9 @@ namespace Tests
         }
 
         /// <summary> The rope sends [code][length][data...][checksum]. </summary>
-        private void RopeSends(byte code, params byte[] data)
+        internal static void RopeSends(byte code, params byte[] data)
         {
-            byte[] frame = new byte[] { code, (byte)data.Length }.Concat(data).Concat(new[] { _gameMode.GetCheckSumByte(code, (byte)data.Length, data) }).ToArray();
+            byte[] frame = new byte[] { code, (byte)data.Length }.Concat(data).Concat(new[] { GameMode.Instance.GetCheckSumByte(code, (byte)data.Length, data) }).ToArray();
             BluetoothStandIn.Send(frame);
             EngineHost.Frames(2);
         }
@@ -39,13 +39,19 @@ namespace Tests
             return System.BitConverter.ToString(BluetoothStandIn.Written.Last());
         }
 
+        /// <summary> Scans and presses the first rope listed. </summary>
+        internal static void ConnectFirstRope(AppScene scene)
+        {
+            scene.GameMode.ShowSearchPanel();
+            EngineHost.Frames(5);
+            scene.Search.DeviceListContentTransform.GetChild(0).GetComponent<Button>().onClick.Invoke();
+            EngineHost.RunFor(0.5f);
+        }
+
         private void ScanAndConnect()
         {
             _gameMode.SetLanguage("en");
-            _gameMode.ShowSearchPanel();
-            EngineHost.Frames(5);
-            _scene.Search.DeviceListContentTransform.GetChild(0).GetComponent<Button>().onClick.Invoke();
-            EngineHost.RunFor(0.5f);
+            ConnectFirstRope(_scene);
         }
 
         [Fact]

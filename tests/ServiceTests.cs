@@ -1,9 +1,7 @@
 using System.IO;
-using System.Linq;
 using ArduinoBluetoothAPI;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
-using UnityEngine.UI;
 using WebService;
 using Xunit;
 
@@ -198,13 +196,10 @@ namespace Tests
             BluetoothStandIn.Nearby.Add(new BluetoothDevice("JumpRope-01", "AA:01"));
             Register("amy");
             RestartAndLogin();
-            _gameMode.ShowSearchPanel();
-            EngineHost.Frames(5);
-            _scene.Search.DeviceListContentTransform.GetChild(0).GetComponent<Button>().onClick.Invoke();
-            EngineHost.RunFor(0.5f);
+            AppTests.ConnectFirstRope(_scene);
 
-            RopeSends(0x03, 0x00, 0x00, 10);
-            RopeSends(0x03, 0x00, 0x00, 20);
+            AppTests.RopeSends(0x03, 0x00, 0x00, 10);
+            AppTests.RopeSends(0x03, 0x00, 0x00, 20);
             EngineHost.RunFor(5.1f);
             Settle();
             ShowShareTotals("11");
@@ -213,14 +208,14 @@ namespace Tests
             _scene.Target.InputFieldTickMinute.text = "0";
             _scene.Target.InputFieldTickSecond.text = "30";
             _scene.Target.OnTickGo();
-            RopeSends(0x25, 1, 0x00, 30);
-            RopeSends(0x15, 0x00, 0x00, 30);
-            RopeSends(0x25, 0, 0x00, 30);
+            AppTests.RopeSends(0x25, 1, 0x00, 30);
+            AppTests.RopeSends(0x15, 0x00, 0x00, 30);
+            AppTests.RopeSends(0x25, 0, 0x00, 30);
             Settle();
             ShowShareTotals("41");
 
-            RopeSends(0x03, 0x00, 0x00, 100);
-            RopeSends(0x03, 0x00, 0x00, 105);
+            AppTests.RopeSends(0x03, 0x00, 0x00, 100);
+            AppTests.RopeSends(0x03, 0x00, 0x00, 105);
             _gameMode.ShowTargetPanel();
             Settle();
             ShowShareTotals("47");
@@ -241,12 +236,6 @@ namespace Tests
             Assert.Contains("NullReferenceException", log.ToString());
             Assert.True(_gameMode.RegisterPanel.activeSelf);
             Assert.Equal("", PlayerPrefs.GetString("UserName"));
-        }
-
-        private void RopeSends(byte code, params byte[] data)
-        {
-            BluetoothStandIn.Send(new byte[] { code, (byte)data.Length }.Concat(data).Concat(new[] { _gameMode.GetCheckSumByte(code, (byte)data.Length, data) }).ToArray());
-            EngineHost.Frames(2);
         }
     }
 }
