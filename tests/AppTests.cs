@@ -55,6 +55,22 @@ namespace Tests
         }
 
         [Fact]
+        public void FirstStartAsksTheLanguageAndTheNextAppliesTheSavedOne()
+        {
+            Assert.True(_gameMode.LanguagePanel.activeSelf);
+            Assert.Null(_gameMode.Localization.CurrentLanguage);
+            _gameMode.SetLanguage("en");
+
+            EngineHost.UnloadScene();
+            var next = new AppScene("http://127.0.0.1:1", true);
+            next.Activate();
+            EngineHost.Frame();
+
+            Assert.False(next.GameMode.LanguagePanel.activeSelf);
+            Assert.Equal("en", next.GameMode.Localization.CurrentLanguage);
+        }
+
+        [Fact]
         public void ScanListsTheRopesAndAnItemConnectsAndPairs()
         {
             _gameMode.SetLanguage("en");

@@ -34,6 +34,23 @@ namespace Tests
             return root;
         }
 
+        /// <summary> The lines the action writes to the log. </summary>
+        protected static string[] Logged(Action action)
+        {
+            TextWriter console = Console.Out;
+            var log = new StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return log.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+        }
+
         protected static GameObject Child(string name, GameObject parent)
         {
             var go = new GameObject(name);

@@ -195,5 +195,78 @@ namespace Tests
             Assert.Equal(new[] { (button, click) }, clicks);
             Assert.Equal(1, selects);
         }
+
+        [Fact]
+        public void CommonHelpersAddOneBehaviourDestroyAndTellWhatIsActive()
+        {
+            GameObject parent = InactiveRoot();
+            GameObject child = Child("Child", parent);
+            CommonBehaviour behaviour = CommonBehaviour.Get(child);
+            Assert.Same(behaviour, CommonBehaviour.Get(child));
+            Assert.Single(child.GetComponents<CommonBehaviour>());
+            Assert.False(CommonFunc.GetActive(child));
+            Assert.False(CommonFunc.GetActive(behaviour));
+
+            parent.SetActive(true);
+            Assert.True(CommonFunc.GetActive(child));
+            Assert.True(CommonFunc.GetActive(behaviour));
+            behaviour.enabled = false;
+            Assert.False(CommonFunc.GetActive(behaviour));
+
+            CommonFunc.Destroy(behaviour);
+            CommonFunc.Destroy(child.transform);
+            Assert.Equal(0, parent.transform.childCount);
+            EngineHost.Frame();
+            Assert.False(behaviour);
+            Assert.False(child);
+            Assert.False(CommonFunc.GetActive(child));
+            Assert.True(parent);
+        }
+
+        [Fact]
+        public void DontDestroyKeepsARootAcrossAnUnloadUntilDestroyObject()
+        {
+            var keeper = new GameObject("Keeper", typeof(DontDestroy)).GetComponent<DontDestroy>();
+            var root = new GameObject("Root");
+            GameObject child = Child("ChildKeeper", root);
+            Assert.Single(Logged(() => child.AddComponent<DontDestroy>()), line => line.StartsWith("[Warning] "));
+
+            EngineHost.UnloadScene();
+            Assert.True(keeper);
+            Assert.False(root);
+            Assert.False(child);
+
+            keeper.DestroyObject();
+            EngineHost.Frame();
+            Assert.False(keeper);
+        }
+
+        [Fact]
+        public void EnableAndVisibilityScriptsRaiseTheirEvents()
+        {
+            GameObject root = InactiveRoot();
+            GameObject panel = Child("Panel", root);
+            var animation = panel.AddComponent<Animation>();
+            panel.AddComponent<EnablePlayAni>();
+            var action = panel.AddComponent<EnableAction>();
+            panel.AddComponent<Renderer>();
+            var visible = panel.AddComponent<VisibleEvent>();
+            var camera = Child("Camera", root).AddComponent<Camera>();
+            var log = new List<string>();
+            action.OnEnableEvent.AddListener(() => log.Add("enable"));
+            action.OnDisableEvent.AddListener(() => log.Add("disable"));
+            visible.OnBecameVisibleEvent.AddListener(() => log.Add("visible"));
+            visible.OnBecameInvisibleEvent.AddListener(() => log.Add("invisible"));
+
+            root.SetActive(true);
+            Assert.True(animation.isPlaying);
+            EngineHost.Frame();
+            camera.enabled = false;
+            EngineHost.Frame();
+            panel.SetActive(false);
+
+            Assert.False(animation.isPlaying);
+            Assert.Equal(new[] { "enable", "visible", "invisible", "disable" }, log);
+        }
     }
 }

@@ -94,16 +94,16 @@ namespace Tests
         [Fact]
         public void AnEmptyFieldSendsNothing()
         {
-            var log = new StringWriter();
-            System.Console.SetOut(log);
-            _gameMode.RegisterUserNameInputField.text = "amy";
-            _gameMode.Register();
-            _gameMode.LoginUserNameInputField.text = "";
-            _gameMode.LoginVerificationCodeInputField.text = "1234";
-            _gameMode.Login();
-            Settle();
-            System.Console.SetOut(new StreamWriter(System.Console.OpenStandardOutput()) { AutoFlush = true });
-            Assert.DoesNotContain("response", log.ToString());
+            string[] lines = Logged(() =>
+            {
+                _gameMode.RegisterUserNameInputField.text = "amy";
+                _gameMode.Register();
+                _gameMode.LoginUserNameInputField.text = "";
+                _gameMode.LoginVerificationCodeInputField.text = "1234";
+                _gameMode.Login();
+                Settle();
+            });
+            Assert.DoesNotContain(lines, line => line.Contains("response"));
         }
 
         [Fact]

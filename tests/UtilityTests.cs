@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using CommonScripts.Common;
 using CommonScripts.Utility;
 using UnityEngine;
@@ -111,6 +112,98 @@ namespace Tests
             List<int> result = ListUtility<int>.GetOutOfList(new List<int> { 1, 3 }, new List<int> { 1, 2, 3, 3 });
 
             Assert.Equal(new[] { 2, 3 }, result);
+        }
+
+        [Fact]
+        public void CameraScaleWidensTheViewOnlyOnATallerScreen()
+        {
+            var tall = new GameObject("Tall", typeof(Camera), typeof(CameraScale)).GetComponent<Camera>();
+            EngineHost.Frame();
+            // 1080x1920 against the 960x640 reference: 960 wide, the screen is 1707 high, not 640.
+            Assert.Equal(60f * 1707f / 640f, tall.fieldOfView, 3);
+
+            EngineHost.SetScreen(1920, 1080);
+            var wide = new GameObject("Wide", typeof(Camera), typeof(CameraScale)).GetComponent<Camera>();
+            EngineHost.Frame();
+            EngineHost.SetScreen(1080, 1920);
+            Assert.Equal(60f, wide.fieldOfView);
+        }
+
+        [Fact]
+        public void MultiTextureCyclesTheTopRowCells()
+        {
+            var renderer = new GameObject("Sprite", typeof(Renderer), typeof(MultiTexture)).GetComponent<Renderer>();
+            var columns = new HashSet<float>();
+
+            for (int i = 0; i < 20; i++)
+            {
+                EngineHost.Frame();
+                Vector2 offset = renderer.material.GetTextureOffset("_MainTex");
+                Assert.Equal(0.75f, offset.y);
+                columns.Add(offset.x);
+            }
+
+            Assert.Equal(new[] { 0f, 0.25f, 0.5f, 0.75f }, columns.OrderBy(x => x));
+            Assert.Equal(new Vector2(0.25f, 0.25f), renderer.material.GetTextureScale("_MainTex"));
+        }
+
+        [Fact]
+        public void ValueScriptsSetAndClearTheirTextOrField()
+        {
+            GameObject root = InactiveRoot();
+            var text = Child("Label", root).AddComponent<Text>();
+            var textValue = text.gameObject.AddComponent<TextValue>();
+            var input = Child("Input", root).AddComponent<InputField>();
+            var inputValue = input.gameObject.AddComponent<InputFieldValue>();
+            var loose = Child("Loose", root).AddComponent<TextValue>();
+            root.SetActive(true);
+
+            textValue.IntValue(42);
+            Assert.Equal("42", text.text);
+            textValue.Value("hi");
+            Assert.Equal("hi", text.text);
+            textValue.SetEmpty();
+            Assert.Equal("", text.text);
+            inputValue.Value("amy");
+            Assert.Equal("amy", input.text);
+            inputValue.SetEmpty();
+            Assert.Equal("", input.text);
+            loose.Value("nowhere");
+            loose.SetEmpty();
+        }
+
+        [Fact]
+        public void LoggerWritesErrorsAndWarningsToTheLog()
+        {
+            var logger = new CommonScripts.Utility.Logger("Rope");
+
+            string[] lines = Logged(() =>
+            {
+                logger.Error("lost");
+                logger.ErrorFormat("lost {0}", 1);
+                logger.Warning("slow");
+                logger.WarningFormat("slow {0}", 2);
+            });
+
+            Assert.Equal(new[] { "[Error] lost", "[Error] lost 1", "[Warning] slow", "[Warning] slow 2" }, lines);
+        }
+
+        [Fact]
+        public void LookAtTargetFacesTheTargetOrTurnsOnlyAboutItsAxis()
+        {
+            var target = new GameObject("Target").transform;
+            target.position = new Vector3(10f, 10f, 0f);
+            var free = new GameObject("Free", typeof(LookAtTarget)).GetComponent<LookAtTarget>();
+            free.Target = target;
+            var turret = new GameObject("Turret", typeof(LookAtTarget)).GetComponent<LookAtTarget>();
+            turret.Target = target;
+            turret.AxisConstraint = DG.Tweening.AxisConstraint.Y;
+            turret.WorldUp = Vector3.up;
+
+            EngineHost.Frame();
+
+            AssertNear(new Vector3(1f, 1f, 0f).normalized, free.transform.forward);
+            AssertNear(new Vector3(1f, 0f, 0f), turret.transform.forward);
         }
 
         private static void AssertNear(Vector3 expected, Vector3 actual)

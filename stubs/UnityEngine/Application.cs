@@ -17,12 +17,12 @@ namespace UnityEngine
         }
     }
 
-    /// <summary> The screen size. </summary>
+    /// <summary> The screen size: a phone held upright until EngineHost.SetScreen. </summary>
     public static class Screen
     {
-        public static int width { get; } = 1080;
+        public static int width { get; internal set; } = 1080;
 
-        public static int height { get; } = 1920;
+        public static int height { get; internal set; } = 1920;
     }
 
     public static class Time

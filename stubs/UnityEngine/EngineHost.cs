@@ -95,7 +95,7 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: advance time, run posted actions, Start, Update, due coroutines, due
-        /// Invokes, then the pending Destroys.
+        /// Invokes, renderers becoming visible or invisible, then the pending Destroys.
         /// </summary>
         public static void Frame()
         {
@@ -112,6 +112,7 @@ namespace UnityEngine
                 Scene.RunUpdatePhase();
                 Scene.RunCoroutinePhase();
                 Scene.RunInvokePhase();
+                Scene.RunVisibilityPhase();
                 Scene.RunDestroyPhase();
             }
             finally
@@ -167,6 +168,13 @@ namespace UnityEngine
             {
                 _posted.Enqueue(action);
             }
+        }
+
+        /// <summary> The size Screen reports, in pixels. </summary>
+        public static void SetScreen(int width, int height)
+        {
+            Screen.width = width;
+            Screen.height = height;
         }
 
         /// <summary> Destroys at once every root object not marked DontDestroyOnLoad. </summary>

@@ -52,7 +52,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary> Marked by DontDestroyOnLoad (on the root). </summary>
+        /// <summary> Marked by DontDestroyOnLoad (roots only). </summary>
         internal bool KeepOnLoad { get; set; }
 
         internal List<Component> Components

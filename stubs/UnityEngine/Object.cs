@@ -99,7 +99,7 @@ namespace UnityEngine
             Scene.DestroyNow(obj);
         }
 
-        /// <summary> Keeps the root of the object alive across EngineHost.UnloadScene. </summary>
+        /// <summary> Keeps a root object alive across EngineHost.UnloadScene; on a child it warns and keeps nothing. </summary>
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -107,7 +107,12 @@ namespace UnityEngine
             {
                 return;
             }
-            go.transform.root.gameObject.KeepOnLoad = true;
+            if (go.transform.parent != null)
+            {
+                Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+                return;
+            }
+            go.KeepOnLoad = true;
         }
 
         // ---- instantiate ----------------------------------------------------------------

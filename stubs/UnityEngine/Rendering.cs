@@ -64,6 +64,9 @@ namespace UnityEngine
         [SerializeField]
         private Material _material;
 
+        /// <summary> Seen by a camera as of the last frame (see Scene.RunVisibilityPhase). </summary>
+        public bool isVisible { get; internal set; }
+
         /// <summary> Created on first use. </summary>
         public Material material
         {
@@ -89,6 +92,16 @@ namespace UnityEngine
         {
             _scales[name] = value;
         }
+
+        public Vector2 GetTextureOffset(string name)
+        {
+            return _offsets.TryGetValue(name, out Vector2 value) ? value : Vector2.zero;
+        }
+
+        public Vector2 GetTextureScale(string name)
+        {
+            return _scales.TryGetValue(name, out Vector2 value) ? value : new Vector2(1f, 1f);
+        }
     }
 
     public sealed class ParticleSystem : Component
@@ -100,13 +113,17 @@ namespace UnityEngine
 
     public sealed class Animation : Behaviour
     {
+        public bool isPlaying { get; private set; }
+
         public bool Play()
         {
+            isPlaying = true;
             return true;
         }
 
         public void Stop()
         {
+            isPlaying = false;
         }
     }
 }

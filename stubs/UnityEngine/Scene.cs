@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (the engine is not rebuilt here): the scene the engine keeps inside:
-// live objects, the script lifecycle, coroutines, Invoke, Destroy and Instantiate (cloning).
+// live objects, the script lifecycle, coroutines, Invoke, visibility messages, Destroy and Instantiate (cloning).
 // Internal; the host drives it through EngineHost.
 using System;
 using System.Collections;
@@ -19,6 +19,7 @@ namespace UnityEngine
 
         private static readonly List<GameObject> _objects = new List<GameObject>();
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
+        private static readonly List<Renderer> _renderers = new List<Renderer>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<Object, float>> _pendingDestroys = new List<KeyValuePair<Object, float>>();
@@ -37,6 +38,10 @@ namespace UnityEngine
             if (component is MonoBehaviour behaviour)
             {
                 _behaviours.Add(behaviour);
+            }
+            if (component is Renderer renderer)
+            {
+                _renderers.Add(renderer);
             }
         }
 
@@ -174,6 +179,32 @@ namespace UnityEngine
                 if (update != null)
                 {
                     Call(mb, update);
+                }
+            }
+        }
+
+        // ---- visibility -----------------------------------------------------------------
+
+        /// <summary>
+        /// Nothing is drawn, so a renderer counts as seen while its object is active and an active
+        /// camera exists. When that changes, the scripts on its object get OnBecameVisible or
+        /// OnBecameInvisible.
+        /// </summary>
+        internal static void RunVisibilityPhase()
+        {
+            _renderers.RemoveAll(r => r.IsDestroyed);
+            bool cameraOn = Camera.main != null;
+            foreach (Renderer renderer in _renderers.ToArray())
+            {
+                bool visible = cameraOn && renderer.gameObject.activeInHierarchy && !renderer.Dying;
+                if (visible == renderer.isVisible)
+                {
+                    continue;
+                }
+                renderer.isVisible = visible;
+                foreach (MonoBehaviour mb in renderer.gameObject.GetComponents<MonoBehaviour>())
+                {
+                    Call(mb, visible ? "OnBecameVisible" : "OnBecameInvisible");
                 }
             }
         }
