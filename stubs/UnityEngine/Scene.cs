@@ -193,6 +193,10 @@ namespace UnityEngine
         internal static void RunVisibilityPhase()
         {
             _renderers.RemoveAll(r => r.IsDestroyed);
+            if (_renderers.Count == 0)
+            {
+                return;
+            }
             bool cameraOn = Camera.main != null;
             foreach (Renderer renderer in _renderers.ToArray())
             {
@@ -365,7 +369,8 @@ namespace UnityEngine
             }
         }
 
-        private static void DestroyComponent(Component component)
+        /// <summary> The first step of a destroy: marks it dying, stops its coroutines, OnDisable. </summary>
+        private static void MarkDying(Component component)
         {
             component.Dying = true;
             if (component is MonoBehaviour mb)
@@ -376,10 +381,15 @@ namespace UnityEngine
                     mb.EnabledState = false;
                     Call(mb, "OnDisable");
                 }
-                if (mb.Awoken)
-                {
-                    Call(mb, "OnDestroy");
-                }
+            }
+        }
+
+        private static void DestroyComponent(Component component)
+        {
+            MarkDying(component);
+            if (component is MonoBehaviour mb && mb.Awoken)
+            {
+                Call(mb, "OnDestroy");
             }
             component.gameObject.DetachComponent(component);
             component.IsDestroyed = true;
@@ -397,16 +407,7 @@ namespace UnityEngine
             {
                 foreach (Component c in go.Components.ToArray())
                 {
-                    c.Dying = true;
-                    if (c is MonoBehaviour mb)
-                    {
-                        StopCoroutines(mb);
-                        if (mb.EnabledState)
-                        {
-                            mb.EnabledState = false;
-                            Call(mb, "OnDisable");
-                        }
-                    }
+                    MarkDying(c);
                 }
             }
             foreach (GameObject go in all)
