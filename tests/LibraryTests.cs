@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Threading.Tasks;
 using CommonScripts.Common;
 using CommonScripts.Utility;
@@ -12,6 +13,7 @@ namespace Tests
     public enum ProbeMsg
     {
         Ping,
+        Pong,
     }
 
     public enum ProbeMark
@@ -61,6 +63,18 @@ namespace Tests
             int afterDelete = calls;
             EngineHost.RunFor(0.5f);
             Assert.Equal(afterDelete, calls);
+
+            // A completion callback restarts its own id and sets a new one; both run to their end.
+            var ends = new List<string>();
+            CDTimer.SetCDTimer(103, 0.1f, 0f, t =>
+            {
+                ends.Add("103");
+                CDTimer.SetCDTimer(103, 0.2f, 0f, t2 => ends.Add("103 again"));
+                CDTimer.SetCDTimer(104, 0.2f, 0f, t2 => ends.Add("104"));
+            });
+            EngineHost.RunFor(0.5f);
+            Assert.Equal(new[] { "103", "103 again", "104" }, ends);
+            Assert.False(CDTimer.CheckCd(103) || CDTimer.CheckCd(104));
         }
 
         [Fact]
@@ -95,6 +109,10 @@ namespace Tests
             Assert.Same(pooled[0], first.transform.GetChild(0).gameObject);
             Assert.Same(pooled[1], first.transform.GetChild(1).gameObject);
             Assert.True(pooled[1].activeSelf);
+
+            // Without a template the children are only parked.
+            ContentListHelper.ClearAll(first.transform, null, owner);
+            Assert.Equal(0, first.transform.childCount);
         }
 
         [Fact]
@@ -108,6 +126,13 @@ namespace Tests
 
             Assert.True(EngineHost.RunUntil(() => ranOn != 0, 5f));
             Assert.Equal(mainThread, ranOn);
+
+            // An action that throws is logged, and the ones queued after it still run.
+            bool ranAfter = false;
+            CoroutineDelegate.SwitchToMainThread(() => throw new InvalidOperationException("first fails"));
+            CoroutineDelegate.SwitchToMainThread(() => ranAfter = true);
+            string[] log = Logged(() => Assert.True(EngineHost.RunUntil(() => ranAfter, 5f)));
+            Assert.Contains(log, line => line.Contains("first fails"));
         }
 
         [Fact]
@@ -127,6 +152,47 @@ namespace Tests
             probe.gameObject.SetActive(true);
             NotifyCenter.SendNotifyEvent(ProbeMsg.Ping, null, 1000);
             Assert.Equal(1011, probe.Sum);
+        }
+
+        public static int StaticSum;
+
+        public static void OnStaticPong(int value)
+        {
+            StaticSum += value;
+        }
+
+        [Fact]
+        public void HandBindsJoinTheTaggedOnesAndADestroyedComponentTakesOnlyItsOwn()
+        {
+            GameObject root = InactiveRoot();
+            GameObject holder = Child("Probes", root);
+            var first = holder.AddComponent<Probe>();
+            var second = holder.AddComponent<Probe>();
+            MethodInfo onPing = typeof(Probe).GetMethod("OnPing", BindingFlags.Instance | BindingFlags.NonPublic);
+            MethodCache.BindMethod(DelegateRegAttribute.InitType.AWAKE, first, ProbeMsg.Pong, onPing);
+            root.SetActive(true);
+
+            NotifyCenter.SendNotifyEvent(ProbeMsg.Ping, null, 1);
+            NotifyCenter.SendNotifyEvent(ProbeMsg.Pong, null, 10);
+            Assert.Equal((11, 1), (first.Sum, second.Sum));
+
+            MethodCache.OnComponentDestroy(first);
+            NotifyCenter.SendNotifyEvent(ProbeMsg.Ping, null, 100);
+            Assert.Equal((11, 101), (first.Sum, second.Sum));
+
+            // A static method bound twice is registered once.
+            StaticSum = 0;
+            try
+            {
+                MethodCache.BindMethod<int>(DelegateRegAttribute.InitType.STATIC, null, ProbeMsg.Pong, OnStaticPong);
+                MethodCache.BindMethod<int>(DelegateRegAttribute.InitType.STATIC, null, ProbeMsg.Pong, OnStaticPong);
+                NotifyCenter.SendNotifyEvent(ProbeMsg.Pong, null, 5);
+                Assert.Equal(5, StaticSum);
+            }
+            finally
+            {
+                MethodCache.UnBindMethod<int>(ProbeMsg.Pong, OnStaticPong);
+            }
         }
 
         [Fact]
@@ -154,12 +220,18 @@ namespace Tests
         public void ShakeMessageMovesTheCameraAndReturnsItToRest()
         {
             Transform camera = ShakeCamera(new Vector3(1f, 2f, -10f));
+            var shake = camera.GetComponent<ShakeCameraWithCurve>();
+            shake.ShakeCountMin = shake.ShakeCountMax = 3;
             Vector3 rest = camera.position;
 
             NotifyCenter.SendNotifyEvent(ShakeCameraMsg.DefaultShakeCamera, null);
 
-            Assert.True(MovedWithin(camera, rest, 60));
-            Assert.True(camera.position.Equals(rest));
+            // Each target is held until the next interval; the third move returns to rest.
+            Assert.True(EngineHost.RunUntil(() => !camera.position.Equals(rest), 5f));
+            Vector3 target = camera.position;
+            EngineHost.RunFor(0.4f);
+            Assert.True(camera.position.Equals(target));
+            Assert.True(EngineHost.RunUntil(() => camera.position.Equals(rest), 5f));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using CommonScripts.Common;
@@ -80,6 +81,10 @@ namespace Tests
             Assert.True(image.LoadImage(File.ReadAllBytes(path)));
             Assert.Equal((20, 10), (image.width, image.height));
             Assert.Null(camera.targetTexture);
+
+            // An area away from the corner is read inside the camera's view.
+            string[] log = Logged(() => CaptureScreen.CaptureCameraRect(camera, new Rect(100f, 50f, 20f, 10f)));
+            Assert.DoesNotContain(log, line => line.Contains("out of bounds"));
         }
 
         [Fact]
@@ -93,6 +98,20 @@ namespace Tests
             Assert.Equal(0f, StringTool.ToFloat(fields, 2));
             Assert.Equal(new[] { 1, 0, 3 }, StringTool.ToArrayInt("1,x,3"));
             Assert.Equal(0x01020304u, StringTool.IpStringToUInt("1.2.3.4"));
+
+            // A machine that writes decimal commas still reads back the vector it saved.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            var commas = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            commas.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = commas;
+            try
+            {
+                Assert.Equal(new Vector3(1.5f, -2.25f, 3f), StringTool.ToVector3(StringTool.ToString(new Vector3(1.5f, -2.25f, 3f))));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             Assert.Equal("中文 abc", StringUtil.TransGB2312ToUTF8("中文 abc"));
             Assert.Equal("900150983CD24FB0D6963F7D28E17F72", StringUtil.MakeMD5PassString("abc"));

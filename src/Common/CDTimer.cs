@@ -121,10 +121,10 @@ namespace CommonScripts.Common
 
                 yield return new WaitForSeconds(0.01f);
 
-                foreach (Timer timer in m_diTimer.Values)
+                // A copy is walked, so a callback may set a new id. Finished timers are collected
+                // and removed after the loop, because removing while enumerating throws.
+                foreach (Timer timer in new List<Timer>(m_diTimer.Values))
                 {
-                    // Finished timers are collected and removed after the loop, because removing
-                    // from the dictionary while enumerating it throws.
                     if (timer.DecreaseTime(Time.time - nowtime) <= 0)
                         m_dlList.Add(timer.m_CDID);
                 }
@@ -261,7 +261,10 @@ namespace CommonScripts.Common
 
             public float DecreaseTime(float time)
             {
-                return _mClock.DecreaseTime(time);
+                Clock clock = _mClock;
+                float left = clock.DecreaseTime(time);
+                // A callback that set this id again gave it a new clock, whose time is what is left.
+                return clock == _mClock ? left : _mClock.DecreaseTime(0f);
             }
 
             public void SetTimerEvent(CDClockEvent cdClockEvent)

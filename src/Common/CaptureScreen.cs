@@ -51,8 +51,9 @@ namespace CommonScripts.Common
         //截取一个相机视角的图片
         public static Texture2D CaptureCameraRect(Camera camera, Rect rect, bool saveFile = true)
         {
-            // Depth 0 means the render texture has no depth buffer.
-            RenderTexture rt = new RenderTexture((int)rect.width, (int)rect.height, 0);
+            // Screen-sized, so rect picks the same area of the view as on the screen. Depth 0
+            // means the render texture has no depth buffer.
+            RenderTexture rt = new RenderTexture(Screen.width, Screen.height, 0);
             camera.targetTexture = rt;
             camera.Render();
             // ReadPixels copies from RenderTexture.active, so rt has to be made active before the

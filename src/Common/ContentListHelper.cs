@@ -199,8 +199,8 @@ namespace CommonScripts.Common
         public static void ClearAll(Transform node, GameObject cloneBody, MonoBehaviour instance)
         {
             // Stops and forgets the fill for this key first, so it adds no more children after the
-            // node is emptied.
-            if (_cloneingList.ContainsKey( instance.name + cloneBody.name))
+            // node is emptied. Without a template there is no key, and the children are only parked.
+            if (cloneBody && _cloneingList.ContainsKey( instance.name + cloneBody.name))
             {
                 _cloneingList[instance.name + cloneBody.name].StopState = true;
                 _cloneingList.Remove(instance.name + cloneBody.name);

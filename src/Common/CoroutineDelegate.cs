@@ -50,10 +50,17 @@ namespace CommonScripts.Common
             while (true)
             {
                 // Drains everything queued, then waits 0.1 s, so queued work runs up to about 100
-                // ms late. An exception thrown by an action ends this coroutine.
+                // ms late. An action that throws is logged, and the ones after it still run.
                 while (!queue.IsEmpty())
                 {
-                    queue.Dequeue()();
+                    try
+                    {
+                        queue.Dequeue()();
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogException(e);
+                    }
                 }
 
                 yield return new WaitForSeconds(0.1f);

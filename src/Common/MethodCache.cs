@@ -120,10 +120,10 @@ namespace CommonScripts.Common
         public static void BindMethod(DelegateRegAttribute.InitType initType, MonoBehaviour comp, System.Enum msgEnum, MethodInfo methodInfo, bool regImmediately = true)
         {
             if (null == methodInfo) return;
-            // A STATIC bind that is already registered falls through to the instance branch below
-            // and ends up in the component's list.
-            if (initType == DelegateRegAttribute.InitType.STATIC && !_regedStaticMethods.ContainsKey(methodInfo))
+            // A STATIC bind that is already registered is skipped; it never goes to a component's list.
+            if (initType == DelegateRegAttribute.InitType.STATIC)
             {
+                if (_regedStaticMethods.ContainsKey(methodInfo)) return;
                 FastMethodInvoker fastMethod = FastMethodInvoker.GetMethodInvoker(null, methodInfo, null, true);
                 NotifyCenter.RegNotifyEvent(DelegateRegAttribute.GetRegEnumString(msgEnum), fastMethod);
                 _regedStaticMethods.Add(methodInfo, fastMethod);
@@ -274,11 +274,10 @@ namespace CommonScripts.Common
         /// </summary>
         private void ScanRegMethod(MonoBehaviour comp)
         {
-            if (_methodCache.ContainsKey(comp))
+            if (!_methodCache.ContainsKey(comp))
             {
-                return;
+                _methodCache.Add(comp, new List<FastMethodInvoker>());
             }
-            _methodCache.Add(comp, new List<FastMethodInvoker>());
 
             foreach (var temp in comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
@@ -289,6 +288,12 @@ namespace CommonScripts.Common
                 {
                     DelegateRegAttribute attr = attrs[0];
                     attr.MultiTargetMark = Mark;
+                    // A method already held under the same message, from an earlier scan or a
+                    // BindMethod, is skipped, so scanning a component again adds nothing.
+                    if (_methodCache[comp].Any(f => f.IsSameMethodInfo(temp) && f.attributeName == attr.RegEnum))
+                    {
+                        continue;
+                    }
                     var fastMethod = FastMethodInvoker.GetMethodInvoker(comp, temp, attr, false, this.gameObject);
                     _methodCache[comp].Add(fastMethod);
                 }
@@ -355,12 +360,22 @@ namespace CommonScripts.Common
 
             if (allUnReg)
             {
+                // With a component given, only its own entries go and the others stay bound.
+                List<FastMethodInvoker> compMethods = null;
+                if (comp != null && !_methodCache.TryGetValue(comp, out compMethods))
+                    return;
                 //全部注销
                 foreach (var fastMethod in _regedMethods)
                 {
                     var attr = fastMethod.attribute as DelegateRegAttribute;
-                    if (attr != null)
+                    if (attr != null && (compMethods == null || compMethods.Contains(fastMethod)))
                         NotifyCenter.UnRegNotifyEvent(attr.RegEnum, fastMethod);
+                }
+                if (compMethods != null)
+                {
+                    _regedMethods.RemoveAll(compMethods.Contains);
+                    _methodCache.Remove(comp);
+                    return;
                 }
                 _regedMethods.Clear();
                 // Clearing _methodCache means a later BindMethods will rescan from scratch.

@@ -88,7 +88,7 @@ namespace CommonScripts.Common {
             // 0.._curveTime.
             _curveTime = MovePositionCurve[MovePositionCurve.length-1].time;
 
-            _lastTime = Time.realtimeSinceStartup;
+            _lastTime = IgnoreTimescale ? Time.realtimeSinceStartup : Time.time;
             _lastDeltaTime = Time.realtimeSinceStartup;
         }
 
@@ -194,9 +194,10 @@ namespace CommonScripts.Common {
                 }
             }
             else {
-                // Reaching a target early picks the next one without waiting for the interval, and
-                // restarts the interval clock.
-                if (MoveToTarget(deltaTime)) {
+                // In Smooth mode, reaching a target before the interval is up picks the next one at
+                // once and restarts the interval clock. Without Smooth every move arrives at once, so
+                // targets change only on the interval.
+                if (MoveToTarget(deltaTime) && Smooth && interval < ChangeTargetPositionInterval) {
                     ShakeWithCount();
                     ShakeCameraTime(interval);
                     _lastTime = IgnoreTimescale ? Time.realtimeSinceStartup : Time.time;
@@ -240,11 +241,11 @@ namespace CommonScripts.Common {
                 // The same offset on all three axes, so Count mode moves along the diagonal,
                 // including z.
                 float tempShakeRatio = Random.Range(-ShakeRadio, ShakeRadio);
+                _oldPosition = _targetPosition;
                 // The last move always returns to the rest position.
                 if (_shakeCount == 0) {
                     _targetPosition = _originalPos;
                 } else {
-                    _oldPosition = _targetPosition;
                     _targetPosition = _originalPos + Vector3.one * tempShakeRatio;
                 }
             }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using System.Linq;
 
@@ -120,7 +121,7 @@ namespace CommonScripts.Common
 
         public static string ToString(UnityEngine.Vector2 pos)
         {
-            return string.Format("{0},{1}", pos.x, pos.y);
+            return string.Format(CultureInfo.InvariantCulture, "{0},{1}", pos.x, pos.y);
         }
 
         public static UnityEngine.Vector2 ToVector2(string text)
@@ -137,7 +138,7 @@ namespace CommonScripts.Common
 
         public static string ToString(UnityEngine.Vector3 pos)
         {
-            return string.Format("{0},{1},{2}", pos.x, pos.y, pos.z);
+            return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", pos.x, pos.y, pos.z);
         }
 
         public static UnityEngine.Vector3 ToVector3(string text)
@@ -154,7 +155,7 @@ namespace CommonScripts.Common
         public static string ToString(UnityEngine.Rect rt)
         {
             // Field order is xMin, yMin, width, height, the same order ToRect reads.
-            return string.Format("{0},{1},{2},{3}", rt.xMin, rt.yMin, rt.width, rt.height);
+            return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", rt.xMin, rt.yMin, rt.width, rt.height);
         }
 
         public static UnityEngine.Rect ToRect(string text)
@@ -179,8 +180,9 @@ namespace CommonScripts.Common
 
             double ret = 0.0f;
 
-            // A failed parse resets ret to 0, so bad text yields 0.
-            double.TryParse(text, out ret);
+            // A failed parse resets ret to 0, so bad text yields 0. The invariant culture reads
+            // the '.' that the ToString overloads write, on any machine.
+            double.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out ret);
 
             return (float)ret;
         }

@@ -30,10 +30,9 @@ namespace CommonScripts.Utility{
 					AwakeEffects[i].Trans = trans;
 				}
 
-				// A missing bone or prefab ends the whole loop, so later awake effects are not
-				// spawned.
+				// A missing bone or prefab skips only that entry.
 				if (trans == null || AwakeEffects[i].Obj == null) {
-					return;
+					continue;
 				}
 
 				// Awake effects never fill a _curEffect slot, so StopEffect and DestroyCurEffects

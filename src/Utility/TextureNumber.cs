@@ -150,6 +150,7 @@ namespace CommonScripts.Utility
             else
             {
                 TextureNumber number = NewTextureNumber();
+                if (!number) return null;
                 _list.Add(number);
                 index = _list.Count - 1;
 

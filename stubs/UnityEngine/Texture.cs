@@ -58,9 +58,19 @@ namespace UnityEngine
         {
         }
 
-        /// <summary> No renderer here: the pixels are left as they are (blank). </summary>
+        /// <summary>
+        /// No renderer here: the pixels are left as they are (blank). As in the engine, a source
+        /// outside the active render texture (or the screen) is logged as an error.
+        /// </summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
+            RenderTexture active = RenderTexture.active;
+            int width = active != null ? active.width : Screen.width;
+            int height = active != null ? active.height : Screen.height;
+            if (source.x < 0f || source.y < 0f || source.x + source.width > width || source.y + source.height > height)
+            {
+                Debug.LogError("Trying to read pixels out of bounds of the " + width + "x" + height + " source");
+            }
         }
 
         internal override Object CloneCore()
