@@ -212,8 +212,13 @@ namespace Tests
 
             sender.SendMsg(true);
             sender.SendMsg(false);
+            // The mask hears its messages while hidden too, and after it is shown again.
+            lobby.gameObject.SetActive(false);
+            sender.SendMsg(true);
+            lobby.gameObject.SetActive(true);
+            sender.SendMsg(false);
 
-            Assert.Equal(new[] { "open", "close" }, log);
+            Assert.Equal(new[] { "open", "close", "open", "close" }, log);
         }
 
         [Fact]

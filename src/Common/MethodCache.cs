@@ -220,8 +220,8 @@ namespace CommonScripts.Common
             }
         }
         /// <summary>
-        /// Removes only this component's unloadable entries, leaving other components on the same
-        /// GameObject registered.
+        /// Removes only this component's unloadable ON_ENABLE entries, leaving other components on
+        /// the same GameObject registered.
         /// </summary>
         public static void OnComponentDisable(MonoBehaviour comp)
         {
@@ -250,8 +250,8 @@ namespace CommonScripts.Common
         }
 
         /// <summary>
-        /// Unregisters every unloadable entry for all components on this GameObject, whichever is
-        /// disabled.
+        /// Unregisters every unloadable ON_ENABLE entry for all components on this GameObject,
+        /// whichever is disabled.
         /// </summary>
         private void OnDisable()
         {
@@ -391,9 +391,9 @@ namespace CommonScripts.Common
                     foreach (var fastMethod in _methodCache[comp])
                     {
                         var attr = fastMethod.attribute as DelegateRegAttribute;
-                        // Entries not marked unloadable, and STATIC ones, stay registered across
-                        // disable and are removed only on destroy.
-                        if (attr == null || !attr.isUnload || attr.Init == DelegateRegAttribute.InitType.STATIC)
+                        // Entries not marked unloadable, and AWAKE and STATIC ones, stay registered
+                        // across disable and are removed only on destroy.
+                        if (attr == null || !attr.isUnload || attr.Init != DelegateRegAttribute.InitType.ON_ENABLE)
                         {
                             continue;
                         }
@@ -410,7 +410,7 @@ namespace CommonScripts.Common
                     for (int i = _regedMethods.Count - 1; i >= 0; --i)
                     {
                         var attr = _regedMethods[i].attribute as DelegateRegAttribute;
-                        if (attr == null || !attr.isUnload || attr.Init == DelegateRegAttribute.InitType.STATIC)
+                        if (attr == null || !attr.isUnload || attr.Init != DelegateRegAttribute.InitType.ON_ENABLE)
                         {
                             continue;
                         }
