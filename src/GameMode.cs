@@ -247,7 +247,7 @@ public class GameMode : MonoBehaviour
         {
             // _sharing is set before the requests are sent, so the callbacks fill the share panel.
             _sharing = true;
-            // _userInfo must already be assigned, or reading .name throws.
+            // An unfetched profile has no name yet, so it is fetched for the share panel.
             if (string.IsNullOrEmpty(_userInfo.name))
             {
                 GetUserInfo();
@@ -281,6 +281,8 @@ public class GameMode : MonoBehaviour
         }
         else
         {
+            // The profile is for the personal data panel now, not for a share opened earlier.
+            _sharing = false;
             GetUserInfo();
         }
     }
@@ -378,13 +380,19 @@ public class GameMode : MonoBehaviour
             TextUserInfoNick.text = _userInfo.name;
             if (!string.IsNullOrEmpty(_userInfo.sex))
             {
+                // The matching option is selected too, so a later update sends the stored sex.
+                int sexIndex = DropdownUserInfoSex.options.FindIndex(option => option.text == _userInfo.sex);
+                if (sexIndex >= 0)
+                {
+                    DropdownUserInfoSex.value = sexIndex;
+                }
                 DropdownUserInfoSex.captionText.text = _userInfo.sex;
             }
             InputFieldUserInfoAge.text = _userInfo.age;
             InputFieldUserInfoHeight.text = _userInfo.height;
             InputFieldUserInfoWeight.text = _userInfo.weight;
             // _sharing decides where profile data goes: it is shown on the share panel if set,
-            // otherwise the personal data panel is opened. Nothing here resets _sharing.
+            // otherwise the personal data panel is opened. The personal data button resets it.
             if (_sharing)
             {
                 if (ShareInfoPanel)
@@ -819,8 +827,10 @@ public class GameMode : MonoBehaviour
             _bluetoothHelper.OnCharacteristicChanged += OnCharacteristicChanged;
             return true;
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            Debug.LogError(e.ToString());
+            ShowExceptionPanel();
             return false;
         }
     }
@@ -1087,7 +1097,8 @@ public class GameMode : MonoBehaviour
                 Debug.Log("resultMsg is " + resultData.resultMsg);
             }
         }
-        catch (Exception) { 
+        catch (Exception e) { 
+            Debug.LogError(e.ToString());
         }
     }
 
@@ -1451,7 +1462,7 @@ public class GameMode : MonoBehaviour
         if (TargetPanel)
         {
             PushPanel(TargetPanel.GetComponent<UIInOutPanel>());
-            if (!_bluetoothHelper.isConnected())
+            if (_bluetoothHelper == null || !_bluetoothHelper.isConnected())
             {
                 TargetPanel.ShowConnectBlueTooth(true);
             }
@@ -1570,6 +1581,11 @@ public class GameMode : MonoBehaviour
     public void SendGetCurrentCount()
     {
         Debug.Log("SendGetCurrentCount************");
+        // No rope has connected yet, so there is nothing to ask.
+        if (_btCommunicate == null)
+        {
+            return;
+        }
         _btCommunicate.SendGetCurrentCount(this, _bluetoothHelper, Devices[_deviceIndex], _writeCh);
     }
 
@@ -1599,6 +1615,10 @@ public class GameMode : MonoBehaviour
         // Cleared before each 7-day request so records from an earlier request are not added
         // again.
         _7DayByteRecords.Clear();
+        if (_btCommunicate == null)
+        {
+            return;
+        }
         _btCommunicate.SendGet7DayCount(this, _bluetoothHelper, Devices[_deviceIndex], _writeCh);
     }
 

@@ -105,7 +105,8 @@ public struct RecordInfoTotal
 [System.Serializable]
 public struct RecordInfo
 {
-    public DateTime date;
+    // A string, since the engine's JSON mapping cannot fill a DateTime.
+    public string date;
     public int nums;
 }
 

@@ -104,9 +104,15 @@ namespace Tests
         [Fact]
         public void TodayAnd7DayQueriesShowTheReplies()
         {
-            ScanAndConnect();
             Toggle today = _scene.MainPanel.transform.Find("ToggleToday").GetComponent<Toggle>();
             Toggle sevenDay = _scene.MainPanel.transform.Find("Toggle7Day").GetComponent<Toggle>();
+            // Before a rope connects a toggle still switches the view and asks the rope nothing.
+            sevenDay.isOn = true;
+            Assert.True(_gameMode.TextRecord7Day.gameObject.activeSelf);
+            Assert.Empty(BluetoothStandIn.Written);
+            sevenDay.isOn = false;
+
+            ScanAndConnect();
 
             today.isOn = true;
             Assert.Equal("03-00-03", LastWritten());

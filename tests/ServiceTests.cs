@@ -136,6 +136,16 @@ namespace Tests
             Assert.True(EngineHost.RunUntil(() => _gameMode.TextUserInfoNick.text == "Amy"));
             Assert.Equal("Female", _gameMode.DropdownUserInfoSex.captionText.text);
             Assert.Equal(new[] { "30", "170", "60" }, new[] { _gameMode.InputFieldUserInfoAge.text, _gameMode.InputFieldUserInfoHeight.text, _gameMode.InputFieldUserInfoWeight.text });
+
+            // On a later start the fetched profile is saved again as it stands.
+            RestartAndLogin();
+            _gameMode.GetUserInfo();
+            Assert.True(EngineHost.RunUntil(() => _gameMode.TextUserInfoNick.text == "Amy"));
+            _gameMode.UpdateUserInfo();
+            Settle();
+            _gameMode.GetUserInfo();
+            Settle();
+            Assert.Equal("Female", _gameMode.DropdownUserInfoSex.captionText.text);
         }
 
         [Fact]
@@ -169,6 +179,11 @@ namespace Tests
             Assert.True(EngineHost.RunUntil(() => _scene.Share.TextNick.text == "amy"));
             Assert.Equal("90", _scene.Share.TextTime.text);
             Assert.Equal("15", _scene.Share.TextCalorie.text);
+
+            // After the share panel closes, the profile button opens the personal data panel.
+            _gameMode.PopPanel();
+            _gameMode.ShowUserInfoOrLoginOrRegister();
+            Assert.True(EngineHost.RunUntil(() => _gameMode.PersonalDataPanel.gameObject.activeSelf));
         }
 
         [Fact]
