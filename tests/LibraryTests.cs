@@ -154,11 +154,11 @@ namespace Tests
             Assert.Equal(1011, probe.Sum);
         }
 
-        public static int StaticSum;
+        private static int _staticSum;
 
-        public static void OnStaticPong(int value)
+        private static void OnStaticPong(int value)
         {
-            StaticSum += value;
+            _staticSum += value;
         }
 
         [Fact]
@@ -181,13 +181,13 @@ namespace Tests
             Assert.Equal((11, 101), (first.Sum, second.Sum));
 
             // A static method bound twice is registered once.
-            StaticSum = 0;
+            _staticSum = 0;
             try
             {
                 MethodCache.BindMethod<int>(DelegateRegAttribute.InitType.STATIC, null, ProbeMsg.Pong, OnStaticPong);
                 MethodCache.BindMethod<int>(DelegateRegAttribute.InitType.STATIC, null, ProbeMsg.Pong, OnStaticPong);
                 NotifyCenter.SendNotifyEvent(ProbeMsg.Pong, null, 5);
-                Assert.Equal(5, StaticSum);
+                Assert.Equal(5, _staticSum);
             }
             finally
             {
