@@ -120,7 +120,8 @@ namespace CommonScripts.Common
         public static void BindMethod(DelegateRegAttribute.InitType initType, MonoBehaviour comp, System.Enum msgEnum, MethodInfo methodInfo, bool regImmediately = true)
         {
             if (null == methodInfo) return;
-            // A STATIC bind that is already registered is skipped; it never goes to a component's list.
+            // A STATIC bind that is already registered is skipped; it never goes to a component's
+            // list.
             if (initType == DelegateRegAttribute.InitType.STATIC)
             {
                 if (_regedStaticMethods.ContainsKey(methodInfo)) return;
