@@ -253,8 +253,7 @@ public class GameMode : MonoBehaviour
                 GetUserInfo();
             }
             GetRecordToday();
-            var puip = ShareInfoPanel.GetComponent<UIInOutPanel>();
-            PushPanel(puip);
+            PushPanel(ShareInfoPanel.GetComponent<UIInOutPanel>());
         }
     }
 
@@ -492,7 +491,7 @@ public class GameMode : MonoBehaviour
         request.AddField("nums", string.Format("{0}", record.nums));
 
         // The record carries only the upload day. The record's own date field is not sent.
-        request.AddField("date", DateTime.Today.ToString("yyyy-MM-dd") ?? "");
+        request.AddField("date", DateTime.Today.ToString("yyyy-MM-dd"));
         request.Send();
     }
 
@@ -532,7 +531,7 @@ public class GameMode : MonoBehaviour
         request.AddField("beginDate", DateTime.Today.ToString("yyyy-MM-dd") + " 00:00:00");
         // This format has two spaces between date and time, unlike the single space used in
         // GetRankList.
-        request.AddField("endDate", DateTime.Now.ToString("yyyy-MM-dd  HH:mm:ss") ?? "");
+        request.AddField("endDate", DateTime.Now.ToString("yyyy-MM-dd  HH:mm:ss"));
         Debug.Log("GetRecordBeginTime is " + DateTime.Today.ToString("yyyy-MM-dd") + " 00:00:00");
         Debug.Log("GetRecordEndTime is " + DateTime.Now.ToString("yyyy-MM-dd  HH:mm:ss"));
         request.AddField("type", "0");
@@ -571,17 +570,17 @@ public class GameMode : MonoBehaviour
         request.AddHeader("charset", "UTF-8");
         request.AddHeader("Authorization", "Bearer " + _loginToken);
 
-        DateTime st = DateTime.Now;
-        // st.Day - 1 days back lands on the first day of the current month. Example: on the 17th
+        DateTime now = DateTime.Now;
+        // now.Day - 1 days back lands on the first day of the current month. Example: on the 17th
         // it adds -16 days. Together the two dates span month start to now.
-        DateTime et = st.AddDays(1 - st.Day);
+        DateTime monthStart = now.AddDays(1 - now.Day);
 
-        string stStr = et.ToString("yyyy-MM-dd") + " 00:00:00";
-        string etStr = st.ToString("yyyy-MM-dd HH:mm:ss") ?? "";
+        string stStr = monthStart.ToString("yyyy-MM-dd") + " 00:00:00";
+        string etStr = now.ToString("yyyy-MM-dd HH:mm:ss");
         Debug.Log("GetRankList ...... st is " + stStr + ", et is " + etStr);
 
-        request.AddField("beginDate", et.ToString("yyyy-MM-dd") + " 00:00:00");
-        request.AddField("endDate", st.ToString("yyyy-MM-dd HH:mm:ss") ?? "");
+        request.AddField("beginDate", monthStart.ToString("yyyy-MM-dd") + " 00:00:00");
+        request.AddField("endDate", now.ToString("yyyy-MM-dd HH:mm:ss"));
         
         request.Send();
     }
@@ -1191,7 +1190,7 @@ public class GameMode : MonoBehaviour
         // to index 0, the low byte, so the int equals that byte (0..255).
         Array.Copy(value, 2, countBytes, 3, 1);
         Array.Reverse(countBytes);
-        int eOrq = BitConverter.ToInt32(countBytes, 0);
+        int enterOrQuit = BitConverter.ToInt32(countBytes, 0);
 
         byte[] tickBytes = new byte[4];
         // Bytes 3..4 are a 2-byte big-endian tick. Example: 01 2C gives 300. value must hold at
@@ -1200,7 +1199,7 @@ public class GameMode : MonoBehaviour
         Array.Reverse(tickBytes);
         int tick = BitConverter.ToInt32(tickBytes, 0);
 
-        TargetPanel.EnterOrQuitTickCount(eOrq, tick);
+        TargetPanel.EnterOrQuitTickCount(enterOrQuit, tick);
     }
 
     public void EnterOrQuitTickCount(int enterOrQuit, int tick)
@@ -1213,13 +1212,13 @@ public class GameMode : MonoBehaviour
         byte[] countBytes = new byte[4];
         Array.Copy(value, 2, countBytes, 3, 1);
         Array.Reverse(countBytes);
-        int eOrq = BitConverter.ToInt32(countBytes, 0);
+        int enterOrQuit = BitConverter.ToInt32(countBytes, 0);
 
         byte[] tickBytes = new byte[4];
         Array.Copy(value, 3, tickBytes, 2, 2);
         Array.Reverse(tickBytes);
         int tick = BitConverter.ToInt32(tickBytes, 0);
-        TargetPanel.EnterOrQuitCountCount(eOrq, tick);
+        TargetPanel.EnterOrQuitCountCount(enterOrQuit, tick);
     }
 
     public void EnterOrQuitCountCount(int enterOrQuit, int tick)
