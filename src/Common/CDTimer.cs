@@ -52,7 +52,7 @@ namespace CommonScripts.Common
         {
             // Only the first instance becomes the shared one. Later instances keep running but the
             // static methods never reach them.
-            if ((_inst != null))
+            if (_inst != null)
             {
                 return;
             }
@@ -129,9 +129,9 @@ namespace CommonScripts.Common
                         m_dlList.Add(timer.m_CDID);
                 }
 
-                foreach (var VARIABLE in m_dlList)
+                foreach (var cdId in m_dlList)
                 {
-                    m_diTimer.Remove(VARIABLE);
+                    m_diTimer.Remove(cdId);
                 }
 
                 m_dlList.Clear();
@@ -165,9 +165,9 @@ namespace CommonScripts.Common
             }
             else
             {
-                Timer tt = new Timer();
-                tt.SetTimer(cdid, time, dis, e);
-                m_diTimer.Add(cdid, tt);
+                Timer timer = new Timer();
+                timer.SetTimer(cdid, time, dis, e);
+                m_diTimer.Add(cdid, timer);
             }
 
             StartCDCount();

@@ -126,9 +126,7 @@ namespace CommonScripts.Common
                     break;
                 }
 
-                GameObject temp = null;
-
-                temp = TryInstantiate(cloneBody);
+                GameObject temp = TryInstantiate(cloneBody);
 
                 // Parented keeping world position, then local position and scale are reset to sit
                 // at the parent origin.

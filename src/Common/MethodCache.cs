@@ -280,10 +280,10 @@ namespace CommonScripts.Common
                 _methodCache.Add(comp, new List<FastMethodInvoker>());
             }
 
-            foreach (var temp in comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            foreach (var methodInfo in comp.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 //获取该方法中所包含的Attribute
-                var attrs = temp.GetCustomAttributes(typeof(DelegateRegAttribute), false) as DelegateRegAttribute[];
+                var attrs = methodInfo.GetCustomAttributes(typeof(DelegateRegAttribute), false) as DelegateRegAttribute[];
 
                 if (attrs != null && attrs.Length > 0)
                 {
@@ -291,11 +291,11 @@ namespace CommonScripts.Common
                     attr.MultiTargetMark = Mark;
                     // A method already held under the same message, from an earlier scan or a
                     // BindMethod, is skipped, so scanning a component again adds nothing.
-                    if (_methodCache[comp].Any(f => f.IsSameMethodInfo(temp) && f.attributeName == attr.RegEnum))
+                    if (_methodCache[comp].Any(f => f.IsSameMethodInfo(methodInfo) && f.attributeName == attr.RegEnum))
                     {
                         continue;
                     }
-                    var fastMethod = FastMethodInvoker.GetMethodInvoker(comp, temp, attr, false, this.gameObject);
+                    var fastMethod = FastMethodInvoker.GetMethodInvoker(comp, methodInfo, attr, false, this.gameObject);
                     _methodCache[comp].Add(fastMethod);
                 }
             }
@@ -328,14 +328,14 @@ namespace CommonScripts.Common
             }
             else
             {
-                foreach (var temp in _methodCache)
+                foreach (var entry in _methodCache)
                 {
-                    if (type == DelegateRegAttribute.InitType.ON_ENABLE && !temp.Key.isActiveAndEnabled)
+                    if (type == DelegateRegAttribute.InitType.ON_ENABLE && !entry.Key.isActiveAndEnabled)
                     {
                         continue;
                     }
 
-                    foreach (var fastMethod in temp.Value)
+                    foreach (var fastMethod in entry.Value)
                     {
                         if (!_regedMethods.Contains(fastMethod))
                         {
