@@ -13,10 +13,9 @@ namespace CommonScripts.Utility{
 		/// <typeparam name="T">The type of component return from the cloned gameobject</typeparam>
 		public static T Clone<T>(this GameObject obj, Transform parent = null, bool resetRPS = true) where T : Component
 		{
-			GameObject goClone=null;
 			// SetParent keeps the world position, so resetRPS is what zeroes the local position
 			// and sets unit scale. Rotation is left unchanged.
-			goClone = UnityEngine.Object.Instantiate(obj) as GameObject;
+			GameObject goClone = UnityEngine.Object.Instantiate(obj);
 			if (null != parent)
 			{
 				goClone.transform.SetParent(parent.transform);

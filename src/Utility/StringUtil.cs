@@ -54,7 +54,7 @@ namespace CommonScripts.Utility
                 {
                     upperCnt++;
                 }
-                else if (Convert.ToInt32(Convert.ToChar(c)) >= Convert.ToInt32(Convert.ToChar(128)))
+                else if (c >= 128)
                 {
                     cnCnt++;
                 }
@@ -68,7 +68,7 @@ namespace CommonScripts.Utility
         /// <returns></returns>
         public static bool isChineseStr(char ch)
         {
-            return Convert.ToInt32(Convert.ToChar(ch)) >= Convert.ToInt32(Convert.ToChar(128));
+            return ch >= 128;
         }
 
         /// <summary>
